@@ -2,7 +2,7 @@ namespace DynamicMusic.CombatStates
 {
     using DynamicMusic.Machines;
     using DynamicMusic.Managers.PlayerConditions;
-    using DynamicMusic.Utils.Machines;
+    using DynamicMusic.Machine;
     using UnityEngine;
 
     /// <summary>

@@ -50,5 +50,7 @@ namespace DynamicMusic.Machine
     public class MachineState<T> : BaseState where T : MachineState<T>
     {
         public StateMachine<T> m_machine;
+
+        public float StateChangeTime => m_machine.StateChangeTime;
     }
 }

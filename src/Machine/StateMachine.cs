@@ -9,6 +9,7 @@ namespace DynamicMusic.Machine
     public class StateMachine<T> where T : MachineState<T>
     {
         public T[] m_states;
+        protected T m_start_state;
         protected T m_last_state;
         protected T m_current_state;
         protected float m_last_state_change_t;
@@ -73,6 +74,35 @@ namespace DynamicMusic.Machine
                 m_last_state_change_t = Clock.Time;
             }
         }
+
+        /// <summary>
+        /// The machine rests on m_start_state, so the next ChangeState has a state to exit.
+        /// </summary>
+        public void Reset()
+        {
+            m_last_state = null;
+            m_current_state = m_start_state;
+        }
+
+        /// <summary>
+        /// Runs the current state's Update when locally owned, else its SyncUpdate.
+        /// </summary>
+        public void UpdateState()
+        {
+            if (IsLocallyOwned)
+            {
+                m_current_state.Update();
+            }
+            else
+            {
+                m_current_state.SyncUpdate();
+            }
+        }
+
+        /// <summary>
+        /// The time of the last real state change.
+        /// </summary>
+        public float StateChangeTime => m_last_state_change_t;
 
         public virtual void OnLevelCleanUp()
         {

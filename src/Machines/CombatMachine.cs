@@ -3,7 +3,7 @@ using DynamicMusic.CombatStates;
 using DynamicMusic.Extended;
 using DynamicMusic.Managers;
 using DynamicMusic.Utils;
-using DynamicMusic.Utils.Machines;
+using DynamicMusic.Machine;
 using Player;
 using UnityEngine;
 

@@ -1,8 +1,10 @@
-using DynamicMusic.Agents;
+using Agents;
+using DynamicMusic.Extended;
 using DynamicMusic.Machines;
 using Enemies;
 using Player;
 using System;
+using System.Collections.Generic;
 namespace DynamicMusic.Managers
 {
     public class CombatManager : GameManagers<CombatManager>
@@ -20,6 +22,7 @@ namespace DynamicMusic.Managers
         private bool m_setup;
         public int m_aggressiveBosses;
         private EmptyCombatMachine m_empty_machine;
+        private List<AgentWatcher> m_watchers = new List<AgentWatcher>();
 
         protected override void Setup()
         {
@@ -99,6 +102,47 @@ namespace DynamicMusic.Managers
             m_aggressiveBosses = 0;
             m_aggressiveEnemies = 0;
             DebugPrint("Removing all Enemy Watchers", Data.eLogPrint.Log);
+            m_watchers.Clear();
+        }
+
+        public static List<AgentWatcher> Watchers
+        {
+            get { return Current.m_watchers; }
+        }
+
+        /// <summary>
+        /// One watcher per enemy: registering the same enemy again changes nothing.
+        /// </summary>
+        public static void AddWatcher(EnemyAgent enemy)
+        {
+            if (Current.m_watchers.Exists(w => w.InstanceID == enemy.GetInstanceID()))
+            {
+                return;
+            }
+
+            EnemyAgentWatcher watcher = new EnemyAgentWatcher();
+            watcher.Setup(enemy);
+            Current.m_watchers.Add(watcher);
+        }
+
+        public static void RemoveWatcher(EnemyAgent enemy)
+        {
+            AgentWatcher watcher = Current.m_watchers.Find(w => w.InstanceID == enemy.GetInstanceID());
+            if (watcher != null)
+            {
+                RemoveWatcher(watcher);
+            }
+        }
+
+        /// <summary>
+        /// An unknown watcher is ignored, so its counters are lowered only once.
+        /// </summary>
+        public static void RemoveWatcher(AgentWatcher watcher)
+        {
+            if (Current.m_watchers.Remove(watcher))
+            {
+                watcher.OnDestroyed();
+            }
         }
 
         public static CombatMachine[] Machines

@@ -1,8 +1,7 @@
 using DynamicMusic;
-using DynamicMusic.Agents;
-using DynamicMusic.Enemies;
+using Agents;
 using DynamicMusic.Extended;
-using DynamicMusic.Globals;
+using Globals;
 using DynamicMusic.Managers;
 using DynamicMusic.Utils;
 using Enemies;

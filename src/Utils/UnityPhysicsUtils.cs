@@ -1,4 +1,4 @@
-using DynamicMusic.Agents;
+using Agents;
 using UnityEngine;
 
 namespace DynamicMusic.Utils

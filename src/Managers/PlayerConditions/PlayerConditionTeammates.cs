@@ -1,4 +1,4 @@
-using DynamicMusic.Utils.Machines;
+using DynamicMusic.Machine;
 using Player;
 using System;
 
