@@ -35,6 +35,8 @@ namespace DynamicMusic.Managers
 
         protected override void OnPostSetup()
         {
+            m_music_tester = MusicAdapter.ManagerUpdater.gameObject.AddComponent<MusicTester>();
+
             // Block IDs of the game's music states looked up below; a missing ID returns no block
             // and the Add calls below would then fail.
             uint exposed = 9;

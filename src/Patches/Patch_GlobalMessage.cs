@@ -5,7 +5,7 @@ using System;
 namespace DynamicMusic.Patches
 {
 	[HarmonyPatch(typeof(Global))]
-	internal class Patch_GlobalMessage
+	public class Patch_GlobalMessage
 	{
 		/// <summary>
 		/// Raised after the game's level cleanup and session reset; every manager subscribes in
