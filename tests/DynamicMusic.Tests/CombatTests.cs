@@ -91,26 +91,33 @@ namespace DynamicMusic.Tests
         {
             Game.Spawn(0, true, m_node);
             DramaManager.CurrentStateEnum = DRAMA_State.COMBAT_REGULAR;
-            EnemyAgent[] enemies = Game.Enemies(m_node, 20);
-            Game.Frames(12f);
+            EnemyAgent[] enemies = Game.Enemies(m_node, 21);
+            Game.Frames(5f);
             Assert.Equal(eCombatState.Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+            Game.Frames(7f);
+            Assert.Equal((eCombatState.Survival_Exposed, MUS_State.COMBAT_SURVIVAL_NORMAL), (CombatManager.LocalMachine.CurrentStateEnum, Game.Music.CurrentState));
 
-            enemies = enemies.Concat(Game.Enemies(m_node, 1, z: 16f)).ToArray();
-            Game.Frames(3.9f);
-            Assert.Equal(eCombatState.Exposed, CombatManager.LocalMachine.CurrentStateEnum);
-            Game.Frames(0.3f);
-            Assert.Equal(eCombatState.Survival_Exposed, CombatManager.LocalMachine.CurrentStateEnum);
-            Assert.Equal(MUS_State.COMBAT_SURVIVAL_NORMAL, Game.Music.CurrentState);
-
-            foreach (EnemyAgent enemy in enemies.Skip(6))
+            foreach (EnemyAgent enemy in enemies.Skip(15))
                 Game.Kill(enemy);
+            Game.Frames(2.5f);
+            Assert.Equal(eCombatState.Survival_Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+            Game.Kill(enemies[0]);
             Game.Frames(1.9f);
             Assert.Equal(eCombatState.Survival_Exposed, CombatManager.LocalMachine.CurrentStateEnum);
             Game.Frames(0.3f);
             Assert.Equal((eCombatState.Exposed, MUS_State.COMBAT_EXPOSED), (CombatManager.LocalMachine.CurrentStateEnum, Game.Music.CurrentState));
 
-            Game.Enemies(m_node, 41, z: 20f);
-            Game.Frames(8f);
+            Game.Enemies(m_node, 6, z: 20f);
+            Game.Frames(12f);
+            Assert.Equal(eCombatState.Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+            Game.Enemies(m_node, 1, z: 21f);
+            Game.Frames(3.9f);
+            Assert.Equal(eCombatState.Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+            Game.Frames(0.3f);
+            Assert.Equal(eCombatState.Survival_Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+
+            Game.Enemies(m_node, 20, z: 22f);
+            Game.Frames(0.2f);
             Assert.Equal((eCombatState.Survival_Exposed_Extreme, MUS_State.COMBAT_SURVIVAL_NORMAL_EXTREME), (CombatManager.LocalMachine.CurrentStateEnum, Game.Music.CurrentState));
         }
 
