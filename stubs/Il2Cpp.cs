@@ -11,12 +11,7 @@ namespace UnhollowerBaseLib
     {
         public Il2CppObjectBase() { }
 
-        public Il2CppObjectBase(IntPtr pointer)
-        {
-            Pointer = pointer;
-        }
-
-        public IntPtr Pointer { get; }
+        public Il2CppObjectBase(IntPtr pointer) { }
 
         public T TryCast<T>() where T : Il2CppObjectBase => this as T;
     }
@@ -33,11 +28,7 @@ namespace UnhollowerBaseLib
         public int Length => m_items.Length;
         public int Count => m_items.Length;
 
-        public T this[int index]
-        {
-            get => m_items[index];
-            set => m_items[index] = value;
-        }
+        public T this[int index] => m_items[index];
 
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)m_items).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -108,13 +108,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => m_children[index];
     }
 
-    public class Behaviour : Component
-    {
-        public Behaviour() { }
-        public Behaviour(IntPtr pointer) : base(pointer) { }
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         public MonoBehaviour() { }
         public MonoBehaviour(IntPtr pointer) : base(pointer) { }
@@ -245,8 +239,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public static class Mathf
