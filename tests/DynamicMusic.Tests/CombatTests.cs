@@ -72,6 +72,24 @@ namespace DynamicMusic.Tests
         }
 
         [Fact]
+        public void Only_aggressive_enemies_within_3_course_nodes_expose_the_player()
+        {
+            var nodes = new[] { m_node, new AIG_CourseNode(), new AIG_CourseNode(), new AIG_CourseNode(), new AIG_CourseNode() };
+            for (int i = 1; i < nodes.Length; i++)
+                nodes[i - 1].Link(nodes[i]);
+            Game.Spawn(0, true, m_node);
+            DramaManager.CurrentStateEnum = DRAMA_State.COMBAT_REGULAR;
+            Game.Enemies(nodes[4], 1);
+            Game.Enemies(m_node, 1)[0].AI.ModeChange(Agents.AgentMode.Hibernate);
+            Game.Frames(0.2f);
+            Assert.Equal(eCombatState.Hidden, CombatManager.LocalMachine.CurrentStateEnum);
+
+            Game.Enemies(nodes[3], 1);
+            Game.Frames(0.2f);
+            Assert.Equal(eCombatState.Exposed, CombatManager.LocalMachine.CurrentStateEnum);
+        }
+
+        [Fact]
         public void Exposed_goes_hidden_only_after_more_than_2_s_with_no_enemy_in_sight()
         {
             Game.Spawn(0, true, m_node);
