@@ -19,6 +19,7 @@ namespace DynamicMusic.CombatStates
         {
             ChangeMusicState(MUS_State.COMBAT_EXPOSED);
             m_GoHiddenTimer = 0;
+            m_GoToSurvivalTimer = 0;
         }
 
         public override void Update()

@@ -112,10 +112,10 @@ namespace DynamicMusic.Extended
 							break;
 					}
 
-					if (shouldSkip && m_LOS.ContainsKey(watcher.InstanceID))
+					if (!shouldSkip && m_LOS.ContainsKey(watcher.InstanceID))
 					{
 						los = Mathf.Max(m_LOS[watcher.InstanceID], los);
-						if (los > 0f)
+						if (m_LOS[watcher.InstanceID] > 0f)
 						{
 							score += watcher.IntensityScore;
 						}

@@ -235,9 +235,9 @@ namespace DynamicMusic.Extended
 
                 float normTime = Clock.Time;
 
-                // Called outside the null checks above, so a null coster or enemy would throw
-                // here.
-                float distance = coster.DistanceFromEnemy(m_owner);
+                // A coster whose enemy is gone counts as out of reach, so its window can only
+                // shrink.
+                float distance = coster != null && coster.Enemy != null ? coster.DistanceFromEnemy(m_owner) : MAX_DISTANCE;
                 float visibleCooldown = GetCooldownVisibility(distance);
                 if (isVisible)
                 {

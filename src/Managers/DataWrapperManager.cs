@@ -74,7 +74,7 @@ namespace DynamicMusic.Managers
             if (Int32.TryParse(originalName[0] + "", out v))
             {
                 Debug.Log("Found int first in string! " + v);
-                block.name = "_" + originalName;
+                block.name = originalName = "_" + originalName;
             }
 
             if (existingNames.Contains(block.name))
@@ -96,6 +96,10 @@ namespace DynamicMusic.Managers
             // File name is built from the type name, e.g. "DynamicData_Foo.json" for a type Foo.
             m_filePath = Path.Combine( GameDataBlockManager.MusicDataPath, "DynamicData_" + typeof(T).Name + ".json");
             string contents = GetFileContents();
+            m_blockNames_by_IDS = new Dictionary<uint, string>();
+            m_blocks_by_IDS = new Dictionary<uint, T>();
+            m_blocks_by_Names = new Dictionary<String, T>();
+            m_blockIDS_by_Names = new Dictionary<string, uint>();
             // An empty string stands for a missing file, so an existing but empty file is treated
             // as missing too.
             if (contents != "")
@@ -113,7 +117,7 @@ namespace DynamicMusic.Managers
                     }
                     if (m_blockIDS_by_Names.ContainsKey(block.name))
                     {
-                        EnsureUniqueName(block , new List<String>(m_blocks_by_Names.Keys));
+                        EnsureUniqueName(block , new List<String>(m_blockIDS_by_Names.Keys));
                     }
 
                     // Blocks that still collide are logged and left out of the index rather than
@@ -136,12 +140,6 @@ namespace DynamicMusic.Managers
             {
                 DebugLogger.Error("DataWrapperManager: No file exists, creating empty List<T>! type: " + typeof(T).ToString());
                 Wrapper = new DataWrapper<T>();
-                // The lookup dictionaries are created only in this branch, so the loading branch
-                // relies on them already existing.
-                m_blockNames_by_IDS = new Dictionary<uint, string>();
-                m_blocks_by_IDS = new Dictionary<uint, T>();
-                m_blocks_by_Names = new Dictionary<String, T>();
-                m_blockIDS_by_Names = new Dictionary<string, uint>();
             }
         }
     }

@@ -61,6 +61,19 @@ namespace DynamicMusic.Managers
 		/// </summary>
 		public static bool LastEnemyDeadStillRelative => m_FirstenemyDead && m_lastEnemyDead + 2f > Clock.Time;
 
+		/// <summary>
+		/// Setting the time of a death also marks that one has happened this level.
+		/// </summary>
+		public static float LastRelativeEnemyDead
+		{
+			get => m_lastEnemyDead;
+			set
+			{
+				m_FirstenemyDead = true;
+				m_lastEnemyDead = value;
+			}
+		}
+
 		protected override void Setup()
 		{
 			isSetup = true;

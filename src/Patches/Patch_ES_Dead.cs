@@ -9,9 +9,13 @@ namespace DynamicMusic.Patches
 	{
 		/// <summary>
 		/// Runs after the death state is entered, so a dying enemy stops counting as an aggressive
-		/// foe.
+		/// foe, and its death time is recorded.
 		/// </summary>
 		[HarmonyPatch(nameof(ES_Dead.CommonEnter))]
-		static void Postfix(ES_Dead __instance) => ExtendedEnemyManager.UnregisterEnemy(__instance.m_ai.m_enemyAgent);
+		static void Postfix(ES_Dead __instance)
+		{
+			ExtendedEnemyManager.UnregisterEnemy(__instance.m_ai.m_enemyAgent);
+			ExtendedEnemyManager.LastRelativeEnemyDead = EnemyIntensityManager.LastRelativeEnemyDead = Clock.Time;
+		}
 	}
 }

@@ -1,10 +1,14 @@
 using System.Linq;
 using AIGraph;
 using DynamicMusic.CombatStates;
+using DynamicMusic.Data;
+using DynamicMusic.Extended;
 using DynamicMusic.Machines;
 using DynamicMusic.Managers;
+using DynamicMusic.Managers.EnemyTypes;
 using Enemies;
 using Player;
+using UnityEngine;
 using Xunit;
 
 namespace DynamicMusic.Tests
@@ -178,6 +182,44 @@ namespace DynamicMusic.Tests
             Game.Kill(enemies[1]);
             Game.Kill(enemies[1]);
             Assert.Equal((0, 0f), (ExtendedEnemyManager.EnemiesAggressive, ExtendedEnemyManager.BossScore));
+            Assert.True(ExtendedEnemyManager.LastEnemyDeadStillRelative);
+            Game.Frames(2.1f);
+            Assert.False(ExtendedEnemyManager.LastEnemyDeadStillRelative);
+        }
+
+        [Fact]
+        public void The_highest_line_of_sight_adds_only_the_watchers_in_sight()
+        {
+            EnemyAgent[] enemies = Game.Enemies(m_node, 3);
+            enemies[2].m_position = new Vector3(0f, 0f, -15f);
+            Physics.AddBox(new Vector3(-100f, -10f, -6f), new Vector3(100f, 10f, -5f), LayerManager.MASK_WORLD);
+            AgentWatcher watcher = CombatManager.Watchers[0];
+            watcher.OnSight(CombatManager.Watchers[1]);
+            watcher.OnSight(CombatManager.Watchers[2]);
+
+            watcher.GetHighestLOS(eTargetType.Friendly, out float los, out float score);
+            Assert.Equal((Clock.Delta, 8f), (los, score));
+        }
+
+        [Fact]
+        public void A_score_keeper_goes_on_when_the_enemy_of_a_tracked_coster_is_gone()
+        {
+            var keeper = new PlayerScoreKeeper();
+            keeper.Setup(Game.Spawn(0, true, m_node));
+            var coster = new GoneCoster();
+            coster.Setup(Game.Enemies(m_node, 1)[0]);
+            keeper.AddCoster(coster);
+            keeper.Update();
+            coster.Gone();
+            keeper.Update();
+
+            keeper.GetResults(out float total, out bool visible, out bool combat, out _);
+            Assert.Equal((8f, false, true), (total, visible, combat));
+        }
+
+        private class GoneCoster : RegularEnemyCoster
+        {
+            public void Gone() => m_enemyAgent = null;
         }
     }
 }

@@ -2,10 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using AIGraph;
+using BepInEx;
 using DynamicMusic.Components;
+using DynamicMusic.Data;
 using DynamicMusic.Managers;
 using GameData;
 using HarmonyLib;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -70,6 +73,25 @@ namespace DynamicMusic.Tests
         /// crowd of enemies in sight; gives the music state when hidden, the machine's state after
         /// the crowd, and the file.
         /// </summary>
+        public static string DataFileRun(string json)
+        {
+            Paths.GameRootPath = Path.Combine(Path.GetTempPath(), "DynamicMusic.Tests", Guid.NewGuid().ToString("N"));
+            GameDataBlockManager.SetupManager();
+            File.WriteAllText(Path.Combine(GameDataBlockManager.MusicDataPath, "DynamicData_CustomCuesDataBlock.json"), json);
+            DataWrapperManager<CustomCuesDataBlock>.SetupWrapper();
+            DataWrapperManager<CustomCuesDataBlock>.SaveDataToDisk();
+            var blocks = JsonConvert.DeserializeObject<DataWrapper<CustomCuesDataBlock>>(File.ReadAllText(DataWrapperManager<CustomCuesDataBlock>.m_filePath)).Blocks;
+            return string.Join(", ", blocks.Select(b => b.name + " " + b.constantID));
+        }
+
+        [Fact]
+        public void A_data_file_is_loaded_with_its_taken_ids_and_names_made_unique()
+        {
+            string json = "{'Blocks':[{'name':'Boss','constantID':1},{'name':'Boss','constantID':1},"
+                + "{'name':'7th','constantID':2},{'name':'_7th','constantID':3},{'name':'7th','constantID':5}]}";
+            Assert.Equal("Boss 1, Boss_1 6, 7th 2, _7th 3, _7th_1 5", FreshStart.Run(GetType(), nameof(DataFileRun), json));
+        }
+
         public static string SettingsRun(string cfg)
         {
             Game.Start(cfg);
