@@ -192,7 +192,7 @@ namespace DynamicMusic.Tests
         {
             EnemyAgent[] enemies = Game.Enemies(m_node, 3);
             enemies[2].m_position = new Vector3(0f, 0f, -15f);
-            Physics.AddBox(new Vector3(-100f, -10f, -6f), new Vector3(100f, 10f, -5f), LayerManager.MASK_WORLD);
+            Game.Wall();
             AgentWatcher watcher = CombatManager.Watchers[0];
             watcher.OnSight(CombatManager.Watchers[1]);
             watcher.OnSight(CombatManager.Watchers[2]);
