@@ -23,7 +23,7 @@ namespace DynamicMusic
         private static bool m_started;
         public static ManagerUpdater ManagerUpdater;
 
-        private static void SetupAllMangers()
+        private static void SetupAllManagers()
         {
             ManagerUpdater = new GameObject().AddComponent<DynamicMusic.Components.ManagerUpdater>();
             // Keeps the updater object alive across scene loads.
@@ -91,12 +91,12 @@ namespace DynamicMusic
             m_started = true;
 
             RegisterTypeInIl2CppPostGameStart();
-            SetupAllMangers();
+            SetupAllManagers();
         }
 
         public override void Load()
         {
-            // Must be injected before SetupAllMangers adds it as a component.
+            // Must be injected before SetupAllManagers adds it as a component.
             ClassInjector.RegisterTypeInIl2Cpp<ManagerUpdater>();
             var harmony = new Harmony("MUS");
 

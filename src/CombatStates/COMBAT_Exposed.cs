@@ -82,7 +82,7 @@ namespace DynamicMusic.CombatStates
 
             // Survival needs more than 4 s of steady pressure and the config flag. If the flag is
             // off, the timer keeps growing with no effect.
-            if (m_GoToSurvivalTimer > 4 && ConfigurationManager.SurvialMusicEnabled)
+            if (m_GoToSurvivalTimer > 4 && ConfigurationManager.SurvivalMusicEnabled)
             {
                 m_machine.ChangeState(m_machine.GoToSurvivalExtreme ? eCombatState.Survival_Exposed_Extreme : eCombatState.Survival_Exposed);
                 return;

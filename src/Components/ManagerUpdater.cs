@@ -81,8 +81,8 @@ namespace DynamicMusic.Components
                         continue;
                     }
 
-                    float enemyVisibility = machine.m_playerWatcher.GetHighestEnemyVisibilty();
-                    float playerVisibility = machine.m_playerWatcher.GetHighestPlayerVisibilty();
+                    float enemyVisibility = machine.m_playerWatcher.GetHighestEnemyVisibility();
+                    float playerVisibility = machine.m_playerWatcher.GetHighestPlayerVisibility();
 
                     combat += "\n" + machine.Owner.CharacterID.ToString() + " : " + ("   EnemyLOS : " + (enemyVisibility * 100f).ToString("N0") + "%") + ("   FriendlyLOS : " + (playerVisibility * 100f).ToString("N0") + "%") + "   CombatState : " + machine.CurrentStateEnum.ToString();
                 }

@@ -35,7 +35,7 @@ namespace DynamicMusic.Components
         /// </summary>
         private void Update()
         {
-            UpdateSurivalPanel();
+            UpdateSurvivalPanel();
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace DynamicMusic.Components
         /// Forces one survival music state per key press. GetKeyDown fires only on the press frame,
         /// so holding a key does not re-send the state.
         /// </summary>
-        public void UpdateSurivalPanel()
+        public void UpdateSurvivalPanel()
         {
             // The outer check only skips the inner chain on frames with no matching key. The
             // else-if chain makes the lowest keypad number win when several are pressed together.

@@ -44,7 +44,7 @@ namespace DynamicMusic.Extended
 
         public void Update()
         {
-            RefeshEnemies();
+            RefreshEnemies();
 
             RefreshPlayers();
 
@@ -55,7 +55,7 @@ namespace DynamicMusic.Extended
         /// Only living enemies in aggressive mode within 3 reachable course nodes are gathered;
         /// with no course node the list stays empty.
         /// </summary>
-        private void RefeshEnemies()
+        private void RefreshEnemies()
         {
             var agentList = new List<EnemyAgent>();
 
@@ -119,7 +119,7 @@ namespace DynamicMusic.Extended
             }
         }
 
-        public float GetHighestPlayerVisibilty()
+        public float GetHighestPlayerVisibility()
         {
             float toReturn = 0;
 
@@ -132,7 +132,7 @@ namespace DynamicMusic.Extended
             return toReturn;
         }
 
-        public float GetHighestEnemyVisibilty()
+        public float GetHighestEnemyVisibility()
         {
             float toReturn = 0;
 
@@ -174,13 +174,13 @@ namespace DynamicMusic.Extended
                 m_playerWatcher.m_playersVisible = Mathf.Max(0, m_playerWatcher.m_playersVisible);
             }
 
-            public override void RegisterVisiblityValue(float visibility)
+            public override void RegisterVisibilityValue(float visibility)
             {
-                m_playerWatcher.RegisterPlayerVisiblityValue(visibility);
+                m_playerWatcher.RegisterPlayerVisibilityValue(visibility);
             }
         }
 
-        private void RegisterPlayerVisiblityValue(float visibility)
+        private void RegisterPlayerVisibilityValue(float visibility)
         {
             
         }
@@ -264,7 +264,7 @@ namespace DynamicMusic.Extended
                 m_playerWatcher.m_enemyScore += enabled ? Points : -Points;
             }
 
-            public override void RegisterVisiblityValue(float visibility)
+            public override void RegisterVisibilityValue(float visibility)
             {
                 m_playerWatcher.RegisterEnemyVisibilityValue(visibility);
             }
@@ -288,7 +288,7 @@ namespace DynamicMusic.Extended
             return m_enemyScore;
         }
 
-        public void RegisterEnemyVisibilityValue(float visiblity)
+        public void RegisterEnemyVisibilityValue(float visibility)
         {
             
         }
@@ -303,7 +303,7 @@ namespace DynamicMusic.Extended
 
             public abstract void RegisterDetection(bool enabled);
 
-            public abstract void RegisterVisiblityValue(float visibility);
+            public abstract void RegisterVisibilityValue(float visibility);
 
             /// <summary>
             /// Clears visibility first so RegisterDetection(false) undoes this descriptor's counts,
@@ -315,7 +315,7 @@ namespace DynamicMusic.Extended
                 {
                     m_visibility = 0;
                     VisibilityEnabled(false);
-                    RegisterVisiblityValue(0);
+                    RegisterVisibilityValue(0);
                     m_playerWatcher.m_updateAction -= this.UpdateVisibility;
                     m_playerWatcher.m_enemyDesc.Remove(m_instanceID);
                     m_playerWatcher.m_playerDesc.Remove(m_instanceID);
@@ -353,7 +353,7 @@ namespace DynamicMusic.Extended
                 var sightLineMult = GetSightLineMultiplier(isVisible);
                 m_visibility = Mathf.Clamp01(m_visibility + (isVisible ? sightLineMult : -sightLineMult));
 
-                RegisterVisiblityValue(m_visibility);
+                RegisterVisibilityValue(m_visibility);
                 VisibilityEnabled(m_visibility > 0);
             }
 

@@ -295,11 +295,11 @@ namespace DynamicMusic.Extended
             UpdateEnemyVisibilities();
         }
 
-        public void GetResults(out float totalScore, out bool hasEnemyVisiblity, out bool hasCombatSituation, out bool hasLocalRelative)
+        public void GetResults(out float totalScore, out bool hasEnemyVisibility, out bool hasCombatSituation, out bool hasLocalRelative)
         {
             totalScore = 0;
             hasCombatSituation = false;
-            hasEnemyVisiblity = false;
+            hasEnemyVisibility = false;
             hasLocalRelative = false;
 
             var curTime = Clock.Time;
@@ -319,7 +319,7 @@ namespace DynamicMusic.Extended
 
                 if (isVisible)
                 {
-                    hasEnemyVisiblity = true;
+                    hasEnemyVisibility = true;
                 }
 
 

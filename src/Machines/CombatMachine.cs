@@ -161,20 +161,20 @@ namespace DynamicMusic.Machines
         {
             get
             {
-                bool gotToExposed = false;
+                bool goToExposed = false;
 
-                if (m_playerWatcher.GetHighestEnemyVisibilty() > 0)
+                if (m_playerWatcher.GetHighestEnemyVisibility() > 0)
                 {
-                    gotToExposed = true;
+                    goToExposed = true;
                 }
                 CheckPlayerWatcherStates(out var canSeeExposed, out var canSeeAny);
 
                 if(canSeeExposed)
                 {
-                    gotToExposed = true;
+                    goToExposed = true;
                 }
                 
-                return gotToExposed;
+                return goToExposed;
             }
         }
 
@@ -186,7 +186,7 @@ namespace DynamicMusic.Machines
             get
             {
                 bool goToHidden = false;
-                if (m_playerWatcher.GetHighestEnemyVisibilty() == 0)
+                if (m_playerWatcher.GetHighestEnemyVisibility() == 0)
                 {
                     goToHidden = true;
                 }

@@ -16,7 +16,7 @@ namespace DynamicMusic.Managers
         public static readonly string CONFIG_PATH = System.IO.Path.Combine(Paths.ConfigPath, "DynamicMusic.cfg");
         public static ConfigFile Config;
         public static bool CombatHiddenMusicEnabled;
-        public static bool SurvialMusicEnabled;
+        public static bool SurvivalMusicEnabled;
 
         protected override void Setup()
         {
@@ -25,7 +25,7 @@ namespace DynamicMusic.Managers
             // Default false keeps the stock combat music unless the player opts in.
             GetConfigDefinition<Boolean>("Combat Hidden Music", "Boolean", "If set to true, The combat music will switch over to Combat Hidden when out of sight of alerted enemies.\nThe transitions from Combat Regular to Combat Hidden is very delayed unless you have OLD Combat Music: https://gtfo.thunderstore.io/package/sample-author/Old_Combat_Music/" , false, out CombatHiddenMusicEnabled);
 
-            GetConfigDefinition<Boolean>("Survival Music", "Boolean", "Triggers the Survival music when more than 20 alerted monsters are visible to you [NOTE: it's a bit loud]" ,false ,out SurvialMusicEnabled);
+            GetConfigDefinition<Boolean>("Survival Music", "Boolean", "Triggers the Survival music when more than 20 alerted monsters are visible to you [NOTE: it's a bit loud]" ,false ,out SurvivalMusicEnabled);
 
             BaseSetup();
         }

@@ -48,8 +48,8 @@ namespace DynamicMusic.Managers
             Patch_PlayerAgent.OnSpawnedPlayer += OnRegisteredPlayerAgent;
             DebugPrint("Patching OnSpawnedPlayer", eLogPrint.Log);
 
-            Patch_PlayerAgent.OnDespawedPlayer += OnUnRegisteredPlayerAgent;
-            DebugPrint("Patching OnDespawedPlayer", eLogPrint.Log);
+            Patch_PlayerAgent.OnDespawnedPlayer += OnUnRegisteredPlayerAgent;
+            DebugPrint("Patching OnDespawnedPlayer", eLogPrint.Log);
         }
 
         protected virtual void OnLevelCleanup() { }

@@ -172,7 +172,7 @@ namespace DynamicMusic.Managers
         /// Creates a music state block with every list set to empty, so code that walks the lists
         /// never meets a null.
         /// </summary>
-        public static MusicStateDataBlock AddNewMusicStatblock()
+        public static MusicStateDataBlock AddNewMusicStateBlock()
         {
             MusicStateDataBlock block = GameDataBlockBase<MusicStateDataBlock>.AddNewBlock();
             block.m_timing = new TimingData();

@@ -155,7 +155,7 @@ namespace DynamicMusic.Patches
         /// call is skipped.
         /// </summary>
         public static Action<PlayerAgent> OnSpawnedPlayer;
-        public static Action<PlayerAgent> OnDespawedPlayer;
+        public static Action<PlayerAgent> OnDespawnedPlayer;
 
         [HarmonyPostfix]
         [HarmonyPatch("Setup")]
@@ -171,9 +171,9 @@ namespace DynamicMusic.Patches
         [HarmonyPatch("OnDespawn")]
         private static void Post_UnregisterPlayerAgent(PlayerAgent __instance)
         {
-            if (OnDespawedPlayer != null)
+            if (OnDespawnedPlayer != null)
             {
-                OnDespawedPlayer(__instance);
+                OnDespawnedPlayer(__instance);
             }
         }
     }

@@ -29,9 +29,9 @@ namespace DynamicMusic.Utils {
             get { return m_comp_list.Count;}
         }
         public void Add(T component) { 
-            int InstaceID = component.GetInstanceID();
-            if (!m_comp_list.ContainsKey(InstaceID)){
-                m_comp_list.Add(InstaceID, component);
+            int instanceID = component.GetInstanceID();
+            if (!m_comp_list.ContainsKey(instanceID)){
+                m_comp_list.Add(instanceID, component);
             }
         }
         public T GetComponent(int instanceID){

@@ -37,7 +37,7 @@ namespace DynamicMusic.Managers.EnemyTypes
             get => m_enemyAgent != null && m_enemyAgent.Alive && m_enemyAgent.AI.Mode == Agents.AgentMode.Agressive;
         }
 
-        protected bool IsPostionVisible(Vector3 from, Vector3 to)
+        protected bool IsPositionVisible(Vector3 from, Vector3 to)
         {
             return Utils.UnityPhysicsUtils.IsPositionVisible(from, to);
         }
@@ -67,7 +67,7 @@ namespace DynamicMusic.Managers.EnemyTypes
             {
                 var point = possiblePoints[i];
                 // The first visible point wins; later points are not tested.
-                if (IsPostionVisible(localPlayerAgent.EyePosition, point))
+                if (IsPositionVisible(localPlayerAgent.EyePosition, point))
                 {
                     visibleposition = point;
                     return true;
