@@ -9,13 +9,13 @@ namespace DynamicMusic.Extended
 {
 	public class AgentWatcher
 	{
-		protected Agent j;
+		protected Agent m_owner;
 		protected DictionaryExtended<int, float> m_LOS;
 		protected int m_instanceID;
 
 		public void Setup(Agent agent)
 		{
-			j = agent;
+			m_owner = agent;
 
 			m_LOS = new DictionaryExtended<int, float>();
 
@@ -24,7 +24,7 @@ namespace DynamicMusic.Extended
 
 		public virtual float IntensityScore { get => 0f; }
 
-		public bool IsTargetVisible(Agent agent) => UnityPhysicsUtils.IsAgentVisibleToAnother(j, agent);
+		public bool IsTargetVisible(Agent agent) => UnityPhysicsUtils.IsAgentVisibleToAnother(m_owner, agent);
 
 		public void RemoveLOSTarget(int id) => m_LOS.Remove(id);
 
@@ -38,7 +38,7 @@ namespace DynamicMusic.Extended
 			const float sightMaxDist = 50f;
 			const float sightMinDist = 10f;
 
-			float distanceToTarget = (j.Position - target.Position).magnitude;
+			float distanceToTarget = (m_owner.Position - target.Position).magnitude;
 
 			distanceToTarget = Mathf.Clamp(distanceToTarget, sightMinDist, sightMaxDist);
 
@@ -62,7 +62,7 @@ namespace DynamicMusic.Extended
 			m_LOS[target.InstanceID] = isVisible ? Mathf.Min(10f, m_LOS[target.InstanceID] + mul) : Mathf.Max(m_LOS[target.InstanceID] - mul, 0f);
 		}
 
-		public virtual Agent Agent => j;
+		public virtual Agent Agent => m_owner;
 
 		protected void DebugLog(string txt, bool error = false)
 		{
@@ -80,7 +80,7 @@ namespace DynamicMusic.Extended
 
 		public virtual bool IsPlayer => false;
 		public int InstanceID => m_instanceID;
-		public bool Alive => j != null && j.Alive;
+		public bool Alive => m_owner != null && m_owner.Alive;
 		/// <summary>
 		/// Throws if this watcher has never sighted the given watcher.
 		/// </summary>

@@ -98,8 +98,8 @@ namespace DynamicMusic.Extended
         {
             for (var i = 0; i < agents.Count; i++)
             {
-                var enemyAgent = agents[i];
-                var instanceID = (enemyAgent as UnityEngine.Object).GetInstanceID();
+                var agent = agents[i];
+                var instanceID = agent.GetInstanceID();
                 if (desc.ContainsKey(instanceID))
                 {
                     continue;
@@ -110,8 +110,8 @@ namespace DynamicMusic.Extended
                     continue;
                 }
                 D newDesc = Activator.CreateInstance<D>();
-                newDesc.m_agentTarget = enemyAgent;
-                newDesc.m_instanceID = enemyAgent.GetInstanceID();
+                newDesc.m_agentTarget = agent;
+                newDesc.m_instanceID = agent.GetInstanceID();
                 newDesc.m_playerWatcher = this;
                 m_updateAction += newDesc.UpdateVisibility;
 

@@ -177,20 +177,20 @@ namespace DynamicMusic.Extended
             }
         }
 
-        bool IsVisibleToSeenEnemiesOrNot(Dictionary<int, Enemies.EnemyAgent> m_EnemiesSeen, PlayerScore score)
+        bool IsVisibleToSeenEnemiesOrNot(Dictionary<int, Enemies.EnemyAgent> enemiesSeen, PlayerScore score)
         {
-            // A direct sighting also puts the enemy into m_EnemiesSeen, so later enemies can count
+            // A direct sighting also puts the enemy into enemiesSeen, so later enemies can count
             // as seen through it.
             if (UnityPhysicsUtils.IsAgentVisibleToAnother(m_owner, score.coster.Enemy ))
             {
-                if (!m_EnemiesSeen.ContainsKey(score.instanceID))
-                    m_EnemiesSeen.Add(score.instanceID, score.coster.Enemy); 
+                if (!enemiesSeen.ContainsKey(score.instanceID))
+                    enemiesSeen.Add(score.instanceID, score.coster.Enemy); 
                 return true;
             }
 
             // An enemy unseen by the player still counts if an enemy seen earlier in this pass can
             // see it; the result depends on m_scores order.
-            var visibleEnemies = m_EnemiesSeen.ToList();
+            var visibleEnemies = enemiesSeen.ToList();
             for (int i = 0; i < visibleEnemies.Count; i++)
             {
                 var kvPair = visibleEnemies[i];
@@ -211,7 +211,7 @@ namespace DynamicMusic.Extended
             bool hasVisibleEnemies = false;
             // Rebuilt every frame, so indirect sightings only chain through enemies seen this
             // frame.
-            var EnemiesSeen = new Dictionary<int, Enemies.EnemyAgent>();
+            var enemiesSeen = new Dictionary<int, Enemies.EnemyAgent>();
 
             for (int i = 0; i < m_scores.Count; i++)
             {
@@ -226,7 +226,7 @@ namespace DynamicMusic.Extended
                     if (coster.Enemy != null)
                     {
                         //if the player can see the enemy, they are involved in and aware of an encounter with a foew.
-                        if( IsVisibleToSeenEnemiesOrNot(EnemiesSeen, score))
+                        if( IsVisibleToSeenEnemiesOrNot(enemiesSeen, score))
                         { 
                             isVisible = true;
                         }

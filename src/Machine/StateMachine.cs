@@ -36,8 +36,8 @@ namespace DynamicMusic.Machine
         {
             // Sizes the array to the enum's value count; for an enum with values 0..3 that is 4
             // slots.
-            int stateID = Enum.GetValues(typeof(E)).Length;
-            m_states = new T[stateID];
+            int stateCount = Enum.GetValues(typeof(E)).Length;
+            m_states = new T[stateCount];
         }
 
         protected void ChangeState(Enum state)

@@ -48,7 +48,7 @@ namespace DynamicMusic.Managers
             MusicStateDataBlock stateExposed = GameData.GameDataBlockBase<MusicStateDataBlock>.GetBlock(exposed);
             MusicStateDataBlock stateHidden = GameDataBlockBase<MusicStateDataBlock>.GetBlock(hidden);
 
-            MusicStateDataBlock stateCombat2 = GameData.GameDataBlockBase<MusicStateDataBlock>.GetBlock(combat);
+            MusicStateDataBlock stateCombat = GameData.GameDataBlockBase<MusicStateDataBlock>.GetBlock(combat);
 
             MusicStateDataBlock stateSurvival = GameData.GameDataBlockBase<MusicStateDataBlock>.GetBlock(survival_encounter);
 
@@ -116,7 +116,7 @@ namespace DynamicMusic.Managers
 
             // Re-applies its switches every 8 seconds on repeat so the survival layers keep
             // changing while the state lasts.
-            MusicSwitchDataTimed DataEx = new MusicSwitchDataTimed()
+            MusicSwitchDataTimed timedSwitches = new MusicSwitchDataTimed()
             {
                 repeat = true,
                 time = 8,
@@ -124,7 +124,7 @@ namespace DynamicMusic.Managers
                 switches = new IL2.List<MusicSwitchData>()
             };
 
-            MusicSwitchDataTimed DataEx1 = new MusicSwitchDataTimed()
+            MusicSwitchDataTimed timedSurvivalSwitches = new MusicSwitchDataTimed()
             {
                 repeat = true,
                 time = 8,
@@ -132,37 +132,37 @@ namespace DynamicMusic.Managers
                 switches = new IL2.List<MusicSwitchData>()
             };
 
-            stateExposed.m_SwitchesOnTime.Add(DataEx);
+            stateExposed.m_SwitchesOnTime.Add(timedSwitches);
             // The same timed entry is shared by the exposed and hidden states, so the switches
             // added to it below apply to both.
-            stateHidden.m_SwitchesOnTime.Add(DataEx);
+            stateHidden.m_SwitchesOnTime.Add(timedSwitches);
 
-            stateSurvival.m_SwitchesOnTime.Add(DataEx1);
+            stateSurvival.m_SwitchesOnTime.Add(timedSurvivalSwitches);
 
             foreach (var s in switches)
             {
                 stateExposed.m_SwitchesOnEnter.Add(s);
-                DataEx.switches.Add(s);
+                timedSwitches.switches.Add(s);
             }
 
-            // This second pass adds the same three switches to DataEx again, so it ends up holding
-            // each one twice.
+            // This second pass adds the same three switches to timedSwitches again, so it ends up
+            // holding each one twice.
             foreach (var s in switches)
             {
                 stateHidden.m_SwitchesOnEnter.Add(s);
-                DataEx.switches.Add(s);
+                timedSwitches.switches.Add(s);
             }
 
             // The combat state only gets its switches on entry and has no timed re-randomizing.
             foreach (var s in switchesHidden)
             {
-                stateCombat2.m_SwitchesOnEnter.Add(s);
+                stateCombat.m_SwitchesOnEnter.Add(s);
             }
 
             foreach (var s in switchesSurvival)
             {
                 stateSurvival.m_SwitchesOnEnter.Add(s);
-                DataEx1.switches.Add(s);
+                timedSurvivalSwitches.switches.Add(s);
             }
 
             base.OnPostSetup();

@@ -16,11 +16,11 @@ namespace DynamicMusic.Managers
     /// </summary>
     public class PlayerConditionManager : GameManagers<PlayerConditionManager>
     {
-        private CallBackUtils.CallBack<bool> m_StringTeammateDownedCallBack;
+        private CallBackUtils.CallBack<bool> m_StingerTeammateDownedCallBack;
         public static void OnTeammateDownStinger(bool play_stinger)
         {
             // Delays the stinger 0.5 s when play_stinger is true and 0.25 s when it is false.
-            Current.m_StringTeammateDownedCallBack.QueueCallBack((play_stinger)? 0.5f : 0.25f, play_stinger);
+            Current.m_StingerTeammateDownedCallBack.QueueCallBack((play_stinger)? 0.5f : 0.25f, play_stinger);
         }
 
         private void StingerTeammateDowned(bool isDowned)
@@ -37,21 +37,21 @@ namespace DynamicMusic.Managers
             }
 
             // Stays on the reset event when the count is 0 or above 3.
-            uint teammateDownedReset = 2126262774U;
+            uint teammateDownedEvent = 2126262774U;
 
             if (teammates == 1)
             {
-                teammateDownedReset = isDowned ? 1370147988U : 2674252076U;
+                teammateDownedEvent = isDowned ? 1370147988U : 2674252076U;
             }
             else if (teammates == 2)
             {
-                teammateDownedReset = isDowned ? 2499815655U : 1658897433U;
+                teammateDownedEvent = isDowned ? 2499815655U : 1658897433U;
             }
             else if (teammates == 3)
             {
-                teammateDownedReset = isDowned ? 3780203838U : 1674812862U;
+                teammateDownedEvent = isDowned ? 3780203838U : 1674812862U;
             }
-            MusicManager.Machine.Sound.Post(teammateDownedReset, true);
+            MusicManager.Machine.Sound.Post(teammateDownedEvent, true);
         }
 
 
@@ -73,7 +73,7 @@ namespace DynamicMusic.Managers
         {
             // The callback must exist before the first stinger is queued, or OnTeammateDownStinger
             // hits a null field.
-            m_StringTeammateDownedCallBack = CallBackManager.CreateCallBack<bool>(StingerTeammateDowned);
+            m_StingerTeammateDownedCallBack = CallBackManager.CreateCallBack<bool>(StingerTeammateDowned);
             
             conditions = new Dictionary<ePlayerCondition, PlayerConditionBase>();
 
@@ -106,10 +106,10 @@ namespace DynamicMusic.Managers
         /// </summary>
         public void GetOverallMaxIntensity(ref float max_intensity)
         {
-            var conditions1 = conditions.Values.ToList();
-            for (int i = 0; i < conditions1.Count; i++)
+            var conditionList = conditions.Values.ToList();
+            for (int i = 0; i < conditionList.Count; i++)
             {
-                conditions1[i].CheckOverallMaxIntensity(ref max_intensity);
+                conditionList[i].CheckOverallMaxIntensity(ref max_intensity);
             }
         }
 
@@ -271,7 +271,7 @@ namespace DynamicMusic.Managers
 
                 // Expired holders are skipped but never removed, so the list grows until level
                 // cleanup.
-                float m_maxIntensityHolders = 0;
+                float maxIntensityHolders = 0;
                 for (int i = 0; i < m_intensity_holders.Count; i++)
                 {
 
@@ -279,12 +279,12 @@ namespace DynamicMusic.Managers
 
                     if (hold.duration > Clock.Time)
                     {
-                        m_maxIntensityHolders = UnityEngine.Mathf.Max(hold.max_intensity, m_maxIntensityHolders);
+                        maxIntensityHolders = UnityEngine.Mathf.Max(hold.max_intensity, maxIntensityHolders);
                     }
                 }
 
 
-                if (m_IntHolderCurr < m_maxIntensityHolders)
+                if (m_IntHolderCurr < maxIntensityHolders)
                 {
                     m_IntHolderCurr = (int)UnityEngine.Mathf.Min(m_IntHolderCurr + m_IntHolderInc, 100);
                 }

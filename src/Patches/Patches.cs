@@ -90,23 +90,23 @@ namespace DynamicMusic.Patches
         {
             // Only SoundEvent is compared, so any existing combat_deep_roll entry stops the
             // MinorDetonation one being added again.
-            bool hasDragActive = false;
+            bool hasDeepRoll = false;
             foreach (GameEventSound sound in __instance.m_dataBlock.m_gameEventSounds)
             {
                 if (sound != null)
                 {
                     if (sound.SoundEvent == "combat_deep_roll")
                     {
-                        hasDragActive = true;
+                        hasDeepRoll = true;
                     }
                 }
             }
-            if (!hasDragActive)
+            if (!hasDeepRoll)
             {
-                GameEventSound sount = new GameEventSound();
-                sount.GameEvent = eGameEvent.MinorDetonation;
-                sount.SoundEvent = "combat_deep_roll";
-                __instance.m_dataBlock.m_gameEventSounds.Add(sount);
+                GameEventSound deepRoll = new GameEventSound();
+                deepRoll.GameEvent = eGameEvent.MinorDetonation;
+                deepRoll.SoundEvent = "combat_deep_roll";
+                __instance.m_dataBlock.m_gameEventSounds.Add(deepRoll);
             }
         }
 
@@ -184,7 +184,7 @@ namespace DynamicMusic.Patches
 
         [HarmonyPatch("SyncEnter")]
         [HarmonyPostfix]
-        private static void AfterCommonEnter(PLOC_Downed __instance)
+        private static void AfterSyncEnter(PLOC_Downed __instance)
         {
             // Runs for every PLOC_Downed instance, not only the local player's. true marks
             // entering the downed state, false leaving it.
@@ -193,7 +193,7 @@ namespace DynamicMusic.Patches
 
         [HarmonyPatch("SyncExit")]
         [HarmonyPostfix]
-        private static void AfterCommonExit(PLOC_Downed __instance)
+        private static void AfterSyncExit(PLOC_Downed __instance)
         {
             PlayerConditionManager.OnTeammateDownStinger(false);
         }
