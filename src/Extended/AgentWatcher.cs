@@ -42,7 +42,7 @@ namespace DynamicMusic.Extended
 
 			distanceToTarget = Mathf.Clamp(distanceToTarget, sightMinDist, sightMaxDist);
 
-			float distanceMul = 1f * (sight ? Mathf.Min(distanceToTarget, sightMinDist) / sightMinDist : Mathf.Min(distanceToTarget, sightMaxDist) / sightMaxDist);
+			float distanceMul = sight ? Mathf.Min(distanceToTarget, sightMinDist) / sightMinDist : Mathf.Min(distanceToTarget, sightMaxDist) / sightMaxDist;
 
 			return Clock.Delta * distanceMul;
 		}

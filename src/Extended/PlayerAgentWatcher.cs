@@ -368,7 +368,7 @@ namespace DynamicMusic.Extended
                 float minDistance = 10;
                 float totalDistance = (m_playerWatcher.m_owner.Position - m_agentTarget.Position).magnitude;
                 totalDistance = Mathf.Clamp(totalDistance, minDistance, maxDistance);
-                float mult = 1 * (isVisible ? (Mathf.Min(totalDistance, minDistance) / minDistance) : (Mathf.Min(totalDistance, maxDistance) / maxDistance));
+                float mult = isVisible ? (Mathf.Min(totalDistance, minDistance) / minDistance) : (Mathf.Min(totalDistance, maxDistance) / maxDistance);
                 return Clock.Delta * 0.01f * mult * (isVisible ? 100 : 15);
             }
 

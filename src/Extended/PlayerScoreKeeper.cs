@@ -233,8 +233,6 @@ namespace DynamicMusic.Extended
                     }
                 }
 
-                float normTime = Clock.Time;
-
                 // A coster whose enemy is gone counts as out of reach, so its window can only
                 // shrink.
                 float distance = coster != null && coster.Enemy != null ? coster.DistanceFromEnemy(m_owner) : MAX_DISTANCE;
@@ -249,7 +247,7 @@ namespace DynamicMusic.Extended
                     // Each sighting restarts the window with the cooldown for the current
                     // distance.
                     score.m_threat_visibilityExpire = visibleCooldown;
-                    score.m_threat_visibilityStart = normTime;
+                    score.m_threat_visibilityStart = Clock.Time;
                 }
                 else
                 {

@@ -52,7 +52,7 @@ namespace DynamicMusic.Managers
             if (force || block.constantID <= 0)
             {
                 VerifyLastConstantID();
-                ((BaseDataBlock<T>)block).constantID = ++Wrapper.LastConstantID;
+                block.constantID = ++Wrapper.LastConstantID;
                 FileIsDirty = true;
             }
         }
@@ -87,8 +87,7 @@ namespace DynamicMusic.Managers
 
         public static void SaveDataToDisk()
         {
-            var d = JsonConvert.SerializeObject(Wrapper, Formatting.Indented, JSONUtils.JSONSettings_GameData);
-            File.WriteAllText(m_filePath, d);
+            File.WriteAllText(m_filePath, JsonConvert.SerializeObject(Wrapper, Formatting.Indented, JSONUtils.JSONSettings_GameData));
         }
 
         public static void SetupWrapper()
