@@ -167,7 +167,7 @@ namespace DynamicMusic.Machines
                 {
                     goToExposed = true;
                 }
-                CheckPlayerWatcherStates(out var canSeeExposed, out var canSeeAny);
+                CheckPlayerWatcherStates(out var canSeeExposed, out var canSeeHidden);
 
                 if(canSeeExposed)
                 {
@@ -191,7 +191,7 @@ namespace DynamicMusic.Machines
                     goToHidden = true;
                 }
 
-                CheckPlayerWatcherStates(out var canSeeExposed, out var canSeeAny);
+                CheckPlayerWatcherStates(out var canSeeExposed, out var canSeeHidden);
 
                 if (canSeeExposed)
                 {

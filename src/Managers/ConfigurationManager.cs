@@ -34,10 +34,10 @@ namespace DynamicMusic.Managers
         /// Binds the entry so it is written to the file with its description, then copies the
         /// stored value out, falling back to the default if no entry is found.
         /// </summary>
-        public static void GetConfigDefinition<V>(String title, String header , String desc , V defaultValue , out V value )
+        public static void GetConfigDefinition<V>(String section, String key , String desc , V defaultValue , out V value )
         {
             value = defaultValue;
-            ConfigDefinition d = new ConfigDefinition(title , header);
+            ConfigDefinition d = new ConfigDefinition(section , key);
             Config.Bind(d, defaultValue, new BepInEx.Configuration.ConfigDescription(desc));
             ConfigEntry<V> entry;
             if (Config.TryGetEntry(d, out entry))
